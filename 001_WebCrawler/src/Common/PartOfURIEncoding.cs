@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Web;
+
+namespace WebCrawler.Common
+{
+    /// <summary>
+    /// 对于URI中的一部分字符串进行编码的操作类
+    /// </summary>
+    public static class PartOfURIEncoding
+    {
+        /// <summary>
+        /// 判断是否需要编码
+        /// </summary>
+        /// <param name="url"></param>
+        /// <returns></returns>
+        public static bool NeedEncoding(string url)
+        {
+            // This is true only when every character takes a single byte in GB2312, that is, plain
+            // ASCII text. So encoding runs only when the count is equal, and a URL with multi-byte
+            // characters is returned unchanged.
+            return Encoding.GetEncoding("gb2312").GetByteCount(url) == url.Length;
+        }
+
+        /// <summary>
+        /// 进行相应的编码
+        /// </summary>
+        /// <param name="url"></param>
+        /// <param name="encoding"></param>
+        /// <returns></returns>
+        public static string SetUrlEncoding(string url, Encoding encoding)
+        {
+            if (!NeedEncoding(url))
+            {
+                return url;
+            }
+
+            Uri _Uri = new Uri(url);
+            StringBuilder uriStr = new StringBuilder();
+
+            //获取目录信息
+            string[] Segments = _Uri.Segments;  //获取目录信息        
+
+            uriStr.Append(_Uri.Scheme);   //提取模式, 如：http   
+            uriStr.Append("://");
+            uriStr.Append(_Uri.Host);    //提取主机名  
+
+            // The port is written only when it is not 80, so an https URL on 443 gets an explicit
+            // ":443".
+            if (_Uri.Port != 80)
+            {
+                uriStr.Append(":");
+                uriStr.Append(_Uri.Port);
+            }    //提取端口号  
+
+            //编码
+            for (int i = 0; i < Segments.Length; i++)
+            {
+                string item = Segments[i];
+                bool isEndsWith = item.EndsWith("/");
+
+                if (isEndsWith)
+                {
+                    item = item.Remove(item.Length - 1, 1);
+                }
+
+                // Each segment is encoded without its trailing slash, then the slash is restored,
+                // so separators are not percent-escaped. The root segment "/" becomes an empty
+                // string plus "/".
+                uriStr.Append(HttpUtility.UrlEncode(item, encoding));
+
+                if (isEndsWith)
+                {
+                    uriStr.Append('/');
+                }
+            }
+
+            //取参数
+            string query = _Uri.Query;
+            if (!string.IsNullOrEmpty(query))
+            {
+                query = query.Remove(0, 1);
+                // The query is decoded before it is split, so an encoded "&" or "=" inside a value
+                // turns into a separator.
+                query = HttpUtility.UrlDecode(query);
+                string[] querArry = query.Split('&');
+                if (querArry.Length > 0)
+                {
+                    uriStr.Append('?');
+
+                    for (int i = 0; i < querArry.Length; i++)
+                    {
+                        string item = querArry[i];
+                        int index = item.IndexOf('=');
+                        if (index > -1)
+                        {
+
+                            string key = item.Substring(0, index);
+                            string value = item.Substring(index + 1);
+                            // Pairs with an empty key or value are dropped, but the "&" below is
+                            // still added, so "a=&b=1" gives "?&b=1". Items with no "=" are
+                            // dropped the same way.
+                            if (string.IsNullOrEmpty(key) || string.IsNullOrEmpty(value))
+                            {
+                                continue;
+                            }
+
+                            uriStr.Append(HttpUtility.UrlEncode(key, encoding));
+                            uriStr.Append('=');
+                            uriStr.Append(HttpUtility.UrlEncode(value, encoding));
+
+                        }
+
+                        if (i < querArry.Length - 1)
+                        {
+                            uriStr.Append('&');
+                        }
+                    }
+                }
+            }
+
+            return uriStr.ToString();
+        }
+    }
+}
