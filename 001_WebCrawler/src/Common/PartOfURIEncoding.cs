@@ -17,10 +17,9 @@ namespace WebCrawler.Common
         /// <returns></returns>
         public static bool NeedEncoding(string url)
         {
-            // This is true only when every character takes a single byte in GB2312, that is, plain
-            // ASCII text. So encoding runs only when the count is equal, and a URL with multi-byte
-            // characters is returned unchanged.
-            return Encoding.GetEncoding("gb2312").GetByteCount(url) == url.Length;
+            // True when some character takes more than one byte in GB2312, so a plain ASCII URL
+            // is returned unchanged.
+            return Encoding.GetEncoding("gb2312").GetByteCount(url) != url.Length;
         }
 
         /// <summary>
@@ -65,10 +64,11 @@ namespace WebCrawler.Common
                     item = item.Remove(item.Length - 1, 1);
                 }
 
+                // Segments come already escaped as UTF-8, so each is decoded before it is encoded.
                 // Each segment is encoded without its trailing slash, then the slash is restored,
                 // so separators are not percent-escaped. The root segment "/" becomes an empty
                 // string plus "/".
-                uriStr.Append(HttpUtility.UrlEncode(item, encoding));
+                uriStr.Append(HttpUtility.UrlEncode(HttpUtility.UrlDecode(item), encoding));
 
                 if (isEndsWith)
                 {
