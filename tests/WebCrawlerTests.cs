@@ -10,19 +10,22 @@ using Xunit;
 
 public class WebCrawlerTests
 {
-    private static int FreePort()
+    private static int[] FreePorts()
     {
-        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
+        TcpListener a = new TcpListener(IPAddress.Loopback, 0), b = new TcpListener(IPAddress.Loopback, 0);
+        a.Start();
+        b.Start();
+        int[] ports = { ((IPEndPoint)a.LocalEndpoint).Port, ((IPEndPoint)b.LocalEndpoint).Port };
+        a.Stop();
+        b.Stop();
+        return ports;
     }
 
     [Fact]
     public void CrawlReportsMatchesWithinDepthAndHost()
     {
-        int port = FreePort(), otherPort = FreePort();
+        int[] ports = FreePorts();
+        int port = ports[0], otherPort = ports[1];
         string site = "http://127.0.0.1:" + port + "/";
         Dictionary<string, string> pages = new Dictionary<string, string>();
         pages["/"] = "<a href=\"/news/\">今日 新闻 快报</a> <a href=\"page1.html\">第一页</a>"
