@@ -30,7 +30,7 @@ public class WebCrawlerTests
         Dictionary<string, string> pages = new Dictionary<string, string>();
         pages["/"] = "<a href=\"/news/\">今日 新闻 快报</a> <a href=\"page1.html\">第一页</a>"
             + " <a href=\"http://127.0.0.1:" + otherPort + "/x.html\">外站新闻快报</a>"
-            + " <a href=\"javascript:void(0)\">新闻快报</a>";
+            + " <a href=\"javascript:void(0)\">新闻快报</a> <a href=\"list?page=2\">第二页</a>";
         pages["/news/"] = "<a href=\"deep/\">更深</a>";
         pages["/page1.html"] = "<p>nothing</p>";
         pages["/news/deep/"] = "<p>秘密</p><a href=\"deeper.html\">最深</a>";
@@ -85,8 +85,12 @@ public class WebCrawlerTests
         Assert.Equal("", found[1].LinkTitle);
 
         Assert.Contains(site + "news/deep/", requested);
+        Assert.Contains(site + "list?page=2", requested);
         Assert.DoesNotContain(site + "news/deep/deeper.html", requested);
         Assert.DoesNotContain(requested, u => u.Contains(":" + otherPort + "/"));
+
+        string https = "https://127.0.0.1:" + port + "/";
+        Assert.Equal(https, new MyWebCrawler(https, new List<string>(), 2).BaseUrl);
     }
 
     [Fact]
@@ -97,5 +101,7 @@ public class WebCrawlerTests
             PartOfURIEncoding.SetUrlEncoding("http://www.example.com/新闻/列表.html?key=中文", gb2312));
         Assert.Equal("http://www.example.com/news/list.html?key=a",
             PartOfURIEncoding.SetUrlEncoding("http://www.example.com/news/list.html?key=a", gb2312));
+        Assert.Equal("http://www.example.com/%d0%c2%ce%c5?q=a%26b%3dc&key=%d6%d0%ce%c4",
+            PartOfURIEncoding.SetUrlEncoding("http://www.example.com/新闻?q=a%26b%3Dc&key=中文", gb2312));
     }
 }

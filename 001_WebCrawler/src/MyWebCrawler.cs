@@ -108,7 +108,8 @@ namespace WebCrawler
             /// <returns></returns>
             private string ConvertUrl(string url)
             {
-                if (!url.EndsWith("/"))
+                // An address with a query string is kept as it is, so no slash lands in a value.
+                if (!url.EndsWith("/") && url.IndexOf('?') == -1)
                 {
                     //使用很多忽略后缀的形式是不优秀写法，比如http://www.kindeditor.net这里没有/结尾，最好使用判断文件后缀的形式
                     string[] array = url.Split('/');
@@ -239,8 +240,12 @@ namespace WebCrawler
                 }
                 else if (CurrentThread < _maxThread)
                 {
-                    // The queue is read here without the lock the workers take when they enqueue.
-                    QueueItem queueItem = (QueueItem)UrlQueue.Dequeue();
+                    // The queue is read under the same lock the workers take when they enqueue.
+                    QueueItem queueItem;
+                    lock (UrlQueue)
+                    {
+                        queueItem = (QueueItem)UrlQueue.Dequeue();
+                    }
                     // ShowRunLog, NewFatching and FetchAllDone are invoked without null checks, so
                     // SetHandlers must be called before Start.
                     ShowRunLog("正在处理" + queueItem.Degree + "级链接:" + queueItem.Url + "\r\n");

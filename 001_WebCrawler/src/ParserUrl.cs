@@ -130,6 +130,7 @@ namespace WebCrawler
                     {
                         //下面是反射处理方法
                         int hr = (int)ee.GetType().GetProperty("HResult", 
+                            System.Reflection.BindingFlags.Public | 
                             System.Reflection.BindingFlags.NonPublic | 
                             System.Reflection.BindingFlags.Instance
                             ).GetValue(ee, null);
@@ -398,10 +399,9 @@ namespace WebCrawler
             //确定Encoding值
             if (merge != null)
             {
-                // The offset comes from the original string, but the substring is taken from the
-                // lowered copy. Both have the same length, so the index still lines up. A search
-                // for "charset=" in any other case misses.
-                int strIndex = merge.IndexOf("charset=");
+                // The offset and the substring both come from the lowered copy, so "Charset="
+                // is found in any case.
+                int strIndex = merge.ToLower().IndexOf("charset=");
                 if (strIndex != -1)
                 {
                     // Everything after "charset=" is kept, so "text/html; charset=utf-8" gives

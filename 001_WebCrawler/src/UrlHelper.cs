@@ -6,9 +6,16 @@ namespace WebCrawler
     {
         public static void CheckUrl(ref string url, ref string domain)
         {
+            // The scheme is taken off here and put back below, so an https address keeps it.
+            string scheme = "http://";
             if (url.ToLower().StartsWith("http://"))
             {
                 url = url.Substring(7);
+            }
+            else if (url.ToLower().StartsWith("https://"))
+            {
+                scheme = "https://";
+                url = url.Substring(8);
             }
 
             bool hasPostfix = false;
@@ -43,8 +50,8 @@ namespace WebCrawler
             {
                 domain = url;
             }
-            url = "http://" + url;
-            domain = "http://" + domain;
+            url = scheme + url;
+            domain = scheme + domain;
 
             // A trailing slash or backslash is removed first, so the last-segment test sees a real
             // name, and then added back to both values.
@@ -99,7 +106,7 @@ namespace WebCrawler
             }
 
             //修正二级地址，类似http:// ==>http://xx.com/这种
-            if(p!=-1 && strUri.EndsWith("/")==false && strUri.IndexOf(".",p)==-1)
+            if(p!=-1 && strUri.EndsWith("/")==false && strUri.IndexOf(".",p)==-1 && strUri.IndexOf("?")==-1)
             {
                 strUri = strUri + '/';
             }
@@ -124,10 +131,10 @@ namespace WebCrawler
 
             foreach (string pre in prefix)
             {
-                if (strUri.ToLower().EndsWith(pre))
+                if (strUri.ToLower().EndsWith("/" + pre))
                 {
                     // Stripping the default document makes "/index.html" and "/" the same key;
-                    // only the first matching name is removed.
+                    // only a whole file name is removed, and only the first that matches.
                     strUri = strUri.Substring(0, strUri.Length - pre.Length);
 
                     //当检测到了文件链接，不需要再识别/结尾了
