@@ -81,9 +81,8 @@ namespace WebCrawler.Common
             if (!string.IsNullOrEmpty(query))
             {
                 query = query.Remove(0, 1);
-                // The query is decoded before it is split, so an encoded "&" or "=" inside a value
-                // turns into a separator.
-                query = HttpUtility.UrlDecode(query);
+                // The query is split first and each key and value decoded after, so an encoded "&"
+                // or "=" inside a value stays part of it.
                 string[] querArry = query.Split('&');
                 if (querArry.Length > 0)
                 {
@@ -96,20 +95,18 @@ namespace WebCrawler.Common
                         if (index > -1)
                         {
 
-                            string key = item.Substring(0, index);
-                            string value = item.Substring(index + 1);
-                            // Pairs with an empty key or value are dropped, but the "&" below is
-                            // still added, so "a=&b=1" gives "?&b=1". Items with no "=" are
-                            // dropped the same way.
-                            if (string.IsNullOrEmpty(key) || string.IsNullOrEmpty(value))
-                            {
-                                continue;
-                            }
+                            string key = HttpUtility.UrlDecode(item.Substring(0, index));
+                            string value = HttpUtility.UrlDecode(item.Substring(index + 1));
 
                             uriStr.Append(HttpUtility.UrlEncode(key, encoding));
                             uriStr.Append('=');
                             uriStr.Append(HttpUtility.UrlEncode(value, encoding));
 
+                        }
+                        else
+                        {
+                            // An item with no "=", such as a flag, is kept as it is.
+                            uriStr.Append(HttpUtility.UrlEncode(HttpUtility.UrlDecode(item), encoding));
                         }
 
                         if (i < querArry.Length - 1)
