@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using cytetor;
 using WebCrawler;
 using Xunit;
@@ -88,5 +90,22 @@ public class AccessDBUtilTests
         _db.SetSentFlag(second);
 
         Assert.Null(_db.ReadRecord(ref id));
+
+        // A record written under other regional settings is still read, then the next one.
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+        _db.WriteRecord(Match("天气", "http://a.test/w/", "", ""));
+        _db.WriteRecord(Match("股票", "http://a.test/s/", "", ""));
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal("天气", _db.ReadRecord(ref id).Keyword);
+            _db.SetSentFlag(id);
+            Assert.Equal("股票", _db.ReadRecord(ref id).Keyword);
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
     }
 }

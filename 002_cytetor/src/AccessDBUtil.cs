@@ -83,15 +83,20 @@ namespace cytetor
             {
                 string cmdstr;
                 OleDbConnection myConn = new OleDbConnection(CONNECTION_STRING);
-                myConn.Open();
+                try
+                {
+                    myConn.Open();
 
-                // BeSent is stored as text, so it is set to the string '1' to match the '0'
-                // written by WriteRecord.
-                cmdstr = "UPDATE 匹配记录 SET BeSent = '1' WHERE 编号 =" + Id.ToString();
-                OleDbCommand myComm = new OleDbCommand(cmdstr, myConn);
-                myComm.ExecuteNonQuery();
-
-                myConn.Close();
+                    // BeSent is stored as text, so it is set to the string '1' to match the '0'
+                    // written by WriteRecord.
+                    cmdstr = "UPDATE 匹配记录 SET BeSent = '1' WHERE 编号 =" + Id.ToString();
+                    OleDbCommand myComm = new OleDbCommand(cmdstr, myConn);
+                    myComm.ExecuteNonQuery();
+                }
+                finally
+                {
+                    myConn.Close();
+                }
             }
         }
 
@@ -416,10 +421,10 @@ namespace cytetor
                     fetchingDate.Url = ds0.Tables[MATCHING_SHEER_NAME].Rows[0][0].ToString();
                     fetchingDate.Keyword = ds0.Tables[MATCHING_SHEER_NAME].Rows[0][1].ToString();
                     fetchingDate.LinkUrl = ds0.Tables[MATCHING_SHEER_NAME].Rows[0][2].ToString();
-                    // A Time value that DateTime.Parse cannot read throws and makes this call
-                    // return null, the same as having no unsent record, so that row is never
-                    // handed out.
-                    fetchingDate.FetchingTime = DateTime.Parse(ds0.Tables[MATCHING_SHEER_NAME].Rows[0][3].ToString());
+                    // A Time value that cannot be read, e.g. one written under other regional
+                    // settings, leaves FetchingTime empty, so the row is still handed out and
+                    // does not hide the unsent records behind it.
+                    DateTime.TryParse(ds0.Tables[MATCHING_SHEER_NAME].Rows[0][3].ToString(), out fetchingDate.FetchingTime);
                     Id = int.Parse(ds0.Tables[MATCHING_SHEER_NAME].Rows[0][4].ToString());
                     fetchingDate.LinkTitle = ds0.Tables[MATCHING_SHEER_NAME].Rows[0][5].ToString();
                 }
