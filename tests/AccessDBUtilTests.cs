@@ -53,9 +53,9 @@ public class AccessDBUtilTests
         Assert.DoesNotContain(list, e => e.Id == a.Id);
     }
 
-    private static ParserUrl.FetchingDate Match(string keyword, string url, string linkUrl, string title)
+    private static ParserUrl.FetchingData Match(string keyword, string url, string linkUrl, string title)
     {
-        ParserUrl.FetchingDate fd = new ParserUrl.FetchingDate();
+        ParserUrl.FetchingData fd = new ParserUrl.FetchingData();
         fd.Keyword = keyword;
         fd.Url = url;
         fd.LinkUrl = linkUrl;
@@ -74,7 +74,7 @@ public class AccessDBUtilTests
         _db.WriteRecord(Match("秘密", "http://a.test/deep/", "", ""));
 
         int id = 0;
-        ParserUrl.FetchingDate fd = _db.ReadRecord(ref id);
+        ParserUrl.FetchingData fd = _db.ReadRecord(ref id);
         Assert.Equal("新闻*快报", fd.Keyword);
         Assert.Equal("http://a.test/", fd.Url);
         Assert.Equal("http://a.test/news/", fd.LinkUrl);

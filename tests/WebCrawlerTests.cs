@@ -62,11 +62,11 @@ public class WebCrawlerTests
         server.IsBackground = true;
         server.Start();
 
-        List<ParserUrl.FetchingDate> found = new List<ParserUrl.FetchingDate>();
+        List<ParserUrl.FetchingData> found = new List<ParserUrl.FetchingData>();
         int done = 0;
         MyWebCrawler crawler = new MyWebCrawler(site, new List<string> { "新闻*快报", "秘密", "不存在" }, 2);
         crawler.SetHandlers(
-            delegate(object sender, ParserUrl.FetchingDate fd) { lock (found) found.Add(fd); },
+            delegate(object sender, ParserUrl.FetchingData fd) { lock (found) found.Add(fd); },
             delegate(object sender) { done++; },
             delegate(string s) { });
         crawler.Start();

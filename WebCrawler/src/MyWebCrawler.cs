@@ -148,7 +148,7 @@ namespace WebCrawler
         /// <summary>
         /// 爬搜过程中，接收到信息后的行动
         /// </summary>
-        private event ParserUrl.NewFatchingEventHandler NewFatching;
+        private event ParserUrl.NewFetchingEventHandler NewFetching;
 
         /// <summary>
         /// 结束爬搜的信息
@@ -161,8 +161,8 @@ namespace WebCrawler
         /// 显示运行过程中的log信息
         /// </summary>
         /// <param name="s"></param>
-        public delegate void ShowRunLogEvenrHandler(string s);
-        private event ShowRunLogEvenrHandler ShowRunLog;
+        public delegate void ShowRunLogEventHandler(string s);
+        private event ShowRunLogEventHandler ShowRunLog;
 
         #endregion
 
@@ -204,13 +204,13 @@ namespace WebCrawler
         /// <summary>
         /// 设置响应对象
         /// </summary>
-        public void SetHandlers(    ParserUrl.NewFatchingEventHandler newFatching, 
-                                    FetchingAllDoneEventHandler fetchAlldone, 
-                                    ShowRunLogEvenrHandler showRunLog
+        public void SetHandlers(    ParserUrl.NewFetchingEventHandler newFetching, 
+                                    FetchingAllDoneEventHandler fetchAllDone, 
+                                    ShowRunLogEventHandler showRunLog
                                 )
         {
-            NewFatching += newFatching;
-            FetchAllDone += fetchAlldone;
+            NewFetching += newFetching;
+            FetchAllDone += fetchAllDone;
             ShowRunLog += showRunLog;
         }
 
@@ -246,14 +246,14 @@ namespace WebCrawler
                     {
                         queueItem = (QueueItem)UrlQueue.Dequeue();
                     }
-                    // ShowRunLog, NewFatching and FetchAllDone are invoked without null checks, so
+                    // ShowRunLog, NewFetching and FetchAllDone are invoked without null checks, so
                     // SetHandlers must be called before Start.
                     ShowRunLog("正在处理" + queueItem.Degree + "级链接:" + queueItem.Url + "\r\n");
 
                     ParserUrl parserUrl = new ParserUrl(queueItem, this);
                     // Handlers are copied at the moment each worker is created, so handlers added
                     // later reach only workers created after that.
-                    parserUrl.NewFatching +=NewFatching;
+                    parserUrl.NewFetching +=NewFetching;
 
                     Thread newThread = new Thread(new ThreadStart(parserUrl.GetLinksFromUrl));
                     newThread.Start();

@@ -17,7 +17,7 @@ namespace WebCrawler
         /// <summary>
         /// 传入的单元对象，包含一个url链接，和当前链接的深度
         /// </summary>
-        private MyWebCrawler.QueueItem _queneItem;
+        private MyWebCrawler.QueueItem _queueItem;
 
         /// <summary>
         /// The crawler owns the shared UrlHash, UrlQueue and CurrentThread that every ParserUrl
@@ -27,9 +27,9 @@ namespace WebCrawler
 
         #region 向外公开的事件
 
-        public delegate void NewFatchingEventHandler(object sender, FetchingDate fd);
+        public delegate void NewFetchingEventHandler(object sender, FetchingData fd);
 
-        public event NewFatchingEventHandler NewFatching;
+        public event NewFetchingEventHandler NewFetching;
 
         public struct FetchingWord
         {
@@ -37,7 +37,7 @@ namespace WebCrawler
             public string LinkUrl;
         }
 
-        public class FetchingDate
+        public class FetchingData
         {
             public string Keyword;
             public string LinkUrl;
@@ -45,7 +45,7 @@ namespace WebCrawler
             public string Url;
             public DateTime FetchingTime;
 
-            public FetchingDate()
+            public FetchingData()
             {
                 Keyword = LinkUrl = LinkTitle = Url = string.Empty;
                 FetchingTime = new DateTime();
@@ -63,7 +63,7 @@ namespace WebCrawler
         {
             // The constructor counts the thread as started before it runs, so the crawl loop sees
             // it even while the request is still being set up.
-            _queneItem = queueItem;
+            _queueItem = queueItem;
             _myWebCrawler = myWebCrawler;
 
             //增加线程计数
@@ -82,7 +82,7 @@ namespace WebCrawler
             try
             {
                 // 发出Web请求
-                HttpWebRequest myReq = (HttpWebRequest)WebRequest.Create(_queneItem.Url);
+                HttpWebRequest myReq = (HttpWebRequest)WebRequest.Create(_queueItem.Url);
                 myReq.AllowAutoRedirect = true;
                 myReq.Timeout = _myWebCrawler.TimeOut;
                 myReq.KeepAlive = true;
@@ -98,18 +98,18 @@ namespace WebCrawler
                 contentType = "text/html";
                 
                 //尝试从http头中得到网页编码
-                Encoding ending = GetEncoding(response);
+                Encoding encoding = GetEncoding(response);
 
 
                 // 从指定网站的响应流中获取整个响应信息，并用提取出的编码转换为string
-                string headName = ending.HeaderName;
+                string headName = encoding.HeaderName;
                 
                 Stream stream = response.GetResponseStream();
                 byte[] datas = ReadInstreamIntoMemory(stream);
                 // The body is fully buffered before decoding, so the response can be closed here;
                 // the second Close in finally repeats it.
                 response.Close();
-                string strHtml = ending.GetString(datas);
+                string strHtml = encoding.GetString(datas);
                 
                 //下面开始获取网页上的链接,按照正则表达式分析页面中所有超链接
                 ParseFetchMethod(strHtml);
@@ -182,10 +182,10 @@ namespace WebCrawler
                 {
                     if (IsGoodUri(url1))
                     {
-                        Uri v = new Uri(_queneItem.Url);
+                        Uri baseUri = new Uri(_queueItem.Url);
                         Uri uri;
 
-                        if (Uri.TryCreate(v, url1, out uri))
+                        if (Uri.TryCreate(baseUri, url1, out uri))
                         {
                             url1 = uri.AbsoluteUri;
 
@@ -216,11 +216,11 @@ namespace WebCrawler
                                     // A page at depth Degree only queues children while Degree is
                                     // below DegreeCount; with DegreeCount 2 the pages reached are
                                     // at depths 0, 1 and 2.
-                                    if (_queneItem.Degree < _myWebCrawler.DegreeCount)
+                                    if (_queueItem.Degree < _myWebCrawler.DegreeCount)
                                     {
                                         try
                                         {
-                                            MyWebCrawler.QueueItem queueItem = new MyWebCrawler.QueueItem(url1, (_queneItem.Degree + 1));
+                                            MyWebCrawler.QueueItem queueItem = new MyWebCrawler.QueueItem(url1, (_queueItem.Degree + 1));
 
                                             Monitor.Enter(_myWebCrawler.UrlHash);
                                             _myWebCrawler.UrlHash[url1] = "true";
@@ -272,16 +272,16 @@ namespace WebCrawler
                     bool bMatch = true;
 
                     //严格按照keyword的格式进行检索，所有的*都替换为空格
-                    foreach(string pow in  key.Split('*'))
+                    foreach(string part in  key.Split('*'))
                     {
                         //这个是一个定语部分
-                        if( pow.Trim() == string.Empty )
+                        if( part.Trim() == string.Empty )
                         {
                             continue;
                         }
 
                         //当匹配结果中不包含其中某个关键字的时候，匹配失败
-                        if( word.Title.Contains(pow) == false )
+                        if( word.Title.Contains(part) == false )
                         {
                             bMatch = false;
                             break;
@@ -291,10 +291,10 @@ namespace WebCrawler
                     //收录已经找到的链接
                     if (bMatch)
                     {
-                        FetchingDate fd = new FetchingDate();
+                        FetchingData fd = new FetchingData();
                         fd.FetchingTime = DateTime.Now;
                         fd.Keyword = key;
-                        fd.Url = _queneItem.Url;
+                        fd.Url = _queueItem.Url;
                         fd.LinkUrl = word.LinkUrl;
                         fd.LinkTitle = word.Title;
 
@@ -302,7 +302,7 @@ namespace WebCrawler
                         // This raises the event without a null check, so a handler must be
                         // attached or every match throws; the outer caller catches that as a
                         // general exception.
-                        NewFatching(this, fd);
+                        NewFetching(this, fd);
                         bFound = true;
                     }
                 }
@@ -315,16 +315,16 @@ namespace WebCrawler
                     bool bMatch = true;
 
                     //严格按照keyword的格式进行检索，所有的*都替换为空格
-                    foreach (string pow in key.Split('*'))
+                    foreach (string part in key.Split('*'))
                     {
                         //这个是一个定语部分
-                        if (pow.Trim() == string.Empty)
+                        if (part.Trim() == string.Empty)
                         {
                             continue;
                         }
 
                         //当匹配结果中不包含其中某个关键字的时候，匹配失败
-                        if (html.Contains(pow) == false)
+                        if (html.Contains(part) == false)
                         {
                             bMatch = false;
                             break;
@@ -334,14 +334,14 @@ namespace WebCrawler
                     //收录已经找到的链接
                     if (bMatch)
                     {
-                        FetchingDate fd = new FetchingDate();
+                        FetchingData fd = new FetchingData();
                         fd.FetchingTime = DateTime.Now;
                         fd.Keyword = key;
-                        fd.Url = _queneItem.Url;
+                        fd.Url = _queueItem.Url;
                         fd.LinkUrl = string.Empty;
                         fd.LinkTitle = string.Empty;
 
-                        NewFatching(this, fd);
+                        NewFetching(this, fd);
                     }
                 }
             }
@@ -375,7 +375,7 @@ namespace WebCrawler
         private static System.Text.Encoding GetEncoding(HttpWebResponse response)
         {
             //默认本地encoding
-            System.Text.Encoding defer = System.Text.Encoding.Default;
+            System.Text.Encoding encoding = System.Text.Encoding.Default;
 
             //键值
             string charSet = null;
@@ -383,17 +383,17 @@ namespace WebCrawler
             #region 从header中提取
             // Header lookups ignore case, so both reads return the same value. When the header is
             // absent they return null, and Equals then throws.
-            string cherSet1 = response.Headers["content-type"];
-            string cherSet2 = response.Headers["Content-Type"];
+            string contentType1 = response.Headers["content-type"];
+            string contentType2 = response.Headers["Content-Type"];
 
             string merge = "";
-            if (!cherSet1.Equals(""))
+            if (!contentType1.Equals(""))
             {
-                merge = cherSet1;
+                merge = contentType1;
             }
-            if (!cherSet2.Equals(""))
+            if (!contentType2.Equals(""))
             {
-                merge = cherSet2;
+                merge = contentType2;
             }
 
             //确定Encoding值
@@ -418,7 +418,7 @@ namespace WebCrawler
                 {
                     // An unknown charset name falls back to the system default encoding set above,
                     // not UTF-8.
-                    defer = System.Text.Encoding.GetEncoding(charSet.ToUpper());
+                    encoding = System.Text.Encoding.GetEncoding(charSet.ToUpper());
                 }
                 catch (Exception ee)
                 {
@@ -427,7 +427,7 @@ namespace WebCrawler
             }
             #endregion
 
-            return defer;
+            return encoding;
         }
 
 

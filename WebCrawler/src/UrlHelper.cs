@@ -121,7 +121,7 @@ namespace WebCrawler
             //------------------------
             //六、进行多样地址处理
             //------------------------
-            string[] prefix = { 
+            string[] defaultPages = { 
                                 "index.html", 
                                 "index.php", 
                                 "index.asp",
@@ -129,13 +129,13 @@ namespace WebCrawler
                                 "default.aspx"
                               };
 
-            foreach (string pre in prefix)
+            foreach (string page in defaultPages)
             {
-                if (strUri.ToLower().EndsWith("/" + pre))
+                if (strUri.ToLower().EndsWith("/" + page))
                 {
                     // Stripping the default document makes "/index.html" and "/" the same key;
                     // only a whole file name is removed, and only the first that matches.
-                    strUri = strUri.Substring(0, strUri.Length - pre.Length);
+                    strUri = strUri.Substring(0, strUri.Length - page.Length);
 
                     //当检测到了文件链接，不需要再识别/结尾了
                     return ;

@@ -323,8 +323,8 @@ namespace cytetor
         /// <summary>
         /// 写入匹配的记录
         /// </summary>
-        /// <param name="fetchingDate"></param>
-        public void WriteRecord(ParserUrl.FetchingDate fetchingDate)
+        /// <param name="fetchingData"></param>
+        public void WriteRecord(ParserUrl.FetchingData fetchingData)
         {
             OleDbConnection myConn = new OleDbConnection(CONNECTION_STRING);
             try
@@ -335,26 +335,26 @@ namespace cytetor
                 // LinkUrl, with this link in Url, or with this page URL in LinkUrl; any hit skips
                 // the insert. The parameters are positional, so their order below must follow the
                 // three subqueries exactly.
-                string isExit = "select sum(C1.count1+C2.count2+C3.count3) from "
+                string isExist = "select sum(C1.count1+C2.count2+C3.count3) from "
                  + "(select count(*) as count1 from 匹配记录 WHERE KeyWords=? and LinkUrl=?) C1"
                  + ",(select count(*) as count2 from 匹配记录 WHERE KeyWords=? and Url=?) C2"
                  + ",(select count(*) as count3 from 匹配记录 WHERE KeyWords=? and LinkUrl=?) C3";
 
-                OleDbCommand Comm = new OleDbCommand(isExit, myConn);
-                Comm.Parameters.AddWithValue("@Keyword1", fetchingDate.Keyword ?? "");
-                Comm.Parameters.AddWithValue("@LinkUrl1", fetchingDate.LinkUrl ?? "");
-                Comm.Parameters.AddWithValue("@Keyword2", fetchingDate.Keyword ?? "");
-                Comm.Parameters.AddWithValue("@Url2", fetchingDate.LinkUrl ?? "");
-                Comm.Parameters.AddWithValue("@Keyword3", fetchingDate.Keyword ?? "");
-                Comm.Parameters.AddWithValue("@LinkUrl3", fetchingDate.Url ?? "");
-                object aa = Comm.ExecuteScalar();
-                int tt = 0;
-                // If the sum comes back unparseable, tt stays 0 and the record is inserted; a null
+                OleDbCommand Comm = new OleDbCommand(isExist, myConn);
+                Comm.Parameters.AddWithValue("@Keyword1", fetchingData.Keyword ?? "");
+                Comm.Parameters.AddWithValue("@LinkUrl1", fetchingData.LinkUrl ?? "");
+                Comm.Parameters.AddWithValue("@Keyword2", fetchingData.Keyword ?? "");
+                Comm.Parameters.AddWithValue("@Url2", fetchingData.LinkUrl ?? "");
+                Comm.Parameters.AddWithValue("@Keyword3", fetchingData.Keyword ?? "");
+                Comm.Parameters.AddWithValue("@LinkUrl3", fetchingData.Url ?? "");
+                object sum = Comm.ExecuteScalar();
+                int count = 0;
+                // If the sum comes back unparseable, count stays 0 and the record is inserted; a null
                 // scalar would throw here and be caught below, so nothing is written.
-                Int32.TryParse(aa.ToString(), out tt);
+                Int32.TryParse(sum.ToString(), out count);
                 
                 //不需要再往数据库中插了
-                if (tt > 0 )
+                if (count > 0 )
                 {
                     myConn.Close();
                     return;
@@ -362,14 +362,14 @@ namespace cytetor
 
                 // New matches always start with BeSent '0', which is what ReadRecord selects on
                 // and SetSentFlag later flips to '1'.
-                string cmdstr = " INSERT INTO " + MATCHING_SHEER_NAME + "([Url],[KeyWords],[LinkUrl],[LinkTitle],[Time],[BeSent]) VALUES(?,?,?,?,?,'0')";
+                string cmdstr = " INSERT INTO " + MATCHING_SHEET_NAME + "([Url],[KeyWords],[LinkUrl],[LinkTitle],[Time],[BeSent]) VALUES(?,?,?,?,?,'0')";
 
                 OleDbCommand myComm = new OleDbCommand(cmdstr, myConn);
-                myComm.Parameters.AddWithValue("@Url", fetchingDate.Url ?? "");
-                myComm.Parameters.AddWithValue("@KeyWords", fetchingDate.Keyword ?? "");
-                myComm.Parameters.AddWithValue("@LinkUrl", fetchingDate.LinkUrl ?? "");
-                myComm.Parameters.AddWithValue("@LinkTitle", fetchingDate.LinkTitle ?? "");
-                myComm.Parameters.AddWithValue("@Time", fetchingDate.FetchingTime.ToString());
+                myComm.Parameters.AddWithValue("@Url", fetchingData.Url ?? "");
+                myComm.Parameters.AddWithValue("@KeyWords", fetchingData.Keyword ?? "");
+                myComm.Parameters.AddWithValue("@LinkUrl", fetchingData.LinkUrl ?? "");
+                myComm.Parameters.AddWithValue("@LinkTitle", fetchingData.LinkTitle ?? "");
+                myComm.Parameters.AddWithValue("@Time", fetchingData.FetchingTime.ToString());
                 myComm.ExecuteNonQuery();
 
             }
@@ -389,9 +389,9 @@ namespace cytetor
         /// 读取第一条未被发送的匹配记录
         /// </summary>
         /// <returns></returns>
-        public ParserUrl.FetchingDate ReadRecord(ref int Id)
+        public ParserUrl.FetchingData ReadRecord(ref int Id)
         {
-            ParserUrl.FetchingDate fetchingDate = new ParserUrl.FetchingDate();
+            ParserUrl.FetchingData fetchingData = new ParserUrl.FetchingData();
             OleDbConnection myConn = new OleDbConnection(CONNECTION_STRING);
 
             try
@@ -400,7 +400,7 @@ namespace cytetor
                 // Only one unsent row is read per call; callers loop ReadRecord then SetSentFlag
                 // until null comes back. Columns are read by position below, so this select list
                 // order is what the indexes 0 to 5 mean.
-                OleDbDataAdapter myComm = new OleDbDataAdapter("select top 1 [Url],[KeyWords],[LinkUrl],[Time],[编号],[LinkTitle] from " + MATCHING_SHEER_NAME + " WHERE [BeSent] like'0'", myConn);
+                OleDbDataAdapter myComm = new OleDbDataAdapter("select top 1 [Url],[KeyWords],[LinkUrl],[Time],[编号],[LinkTitle] from " + MATCHING_SHEET_NAME + " WHERE [BeSent] like'0'", myConn);
                 OleDbCommandBuilder cb = new OleDbCommandBuilder(myComm);
 
 
@@ -412,40 +412,40 @@ namespace cytetor
                 // fill and closes it again afterwards.
                 myConn.Close();
                 DataSet ds0 = new DataSet();
-                myComm.Fill(ds0, MATCHING_SHEER_NAME);
+                myComm.Fill(ds0, MATCHING_SHEET_NAME);
 
-                int n = ds0.Tables[MATCHING_SHEER_NAME].Rows.Count;
+                int n = ds0.Tables[MATCHING_SHEET_NAME].Rows.Count;
                 if (n > 0)
                 {
 
-                    fetchingDate.Url = ds0.Tables[MATCHING_SHEER_NAME].Rows[0][0].ToString();
-                    fetchingDate.Keyword = ds0.Tables[MATCHING_SHEER_NAME].Rows[0][1].ToString();
-                    fetchingDate.LinkUrl = ds0.Tables[MATCHING_SHEER_NAME].Rows[0][2].ToString();
+                    fetchingData.Url = ds0.Tables[MATCHING_SHEET_NAME].Rows[0][0].ToString();
+                    fetchingData.Keyword = ds0.Tables[MATCHING_SHEET_NAME].Rows[0][1].ToString();
+                    fetchingData.LinkUrl = ds0.Tables[MATCHING_SHEET_NAME].Rows[0][2].ToString();
                     // A Time value that cannot be read, e.g. one written under other regional
                     // settings, leaves FetchingTime empty, so the row is still handed out and
                     // does not hide the unsent records behind it.
-                    DateTime.TryParse(ds0.Tables[MATCHING_SHEER_NAME].Rows[0][3].ToString(), out fetchingDate.FetchingTime);
-                    Id = int.Parse(ds0.Tables[MATCHING_SHEER_NAME].Rows[0][4].ToString());
-                    fetchingDate.LinkTitle = ds0.Tables[MATCHING_SHEER_NAME].Rows[0][5].ToString();
+                    DateTime.TryParse(ds0.Tables[MATCHING_SHEET_NAME].Rows[0][3].ToString(), out fetchingData.FetchingTime);
+                    Id = int.Parse(ds0.Tables[MATCHING_SHEET_NAME].Rows[0][4].ToString());
+                    fetchingData.LinkTitle = ds0.Tables[MATCHING_SHEET_NAME].Rows[0][5].ToString();
                 }
                 else
                 {
                     // Null means no unsent record is left; Id is left unchanged in that case.
-                    fetchingDate = null;
+                    fetchingData = null;
                 }
-                return fetchingDate;
+                return fetchingData;
             }
             catch
             {
                 myConn.Close();
-                fetchingDate = null;
-                return fetchingDate;
+                fetchingData = null;
+                return fetchingData;
             }
         }
 
         private const string CONNECTION_STRING = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=Data.mdb";
         private const string SETTINGS_SHEET_NAME = "配置";
-        private const string MATCHING_SHEER_NAME = "匹配记录";
+        private const string MATCHING_SHEET_NAME = "匹配记录";
         /// <summary>
         /// Public so callers can hold the same lock around several calls to this instance.
         /// </summary>

@@ -143,7 +143,7 @@ namespace cytetor
                 EditContent ec = GetEditContent(item);
                 List<string> keyWords = new List<string>(ec.KeyWords.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
                 MyWebCrawler crawler = new MyWebCrawler(ec.Url, keyWords, DEGREE_COUNT);
-                crawler.SetHandlers(NewFatching, FetchAllDone, ShowRunLog);
+                crawler.SetHandlers(NewFetching, FetchAllDone, ShowRunLog);
                 _crawlers.Add(crawler);
 
                 //Start会阻塞调用者，每个爬虫在自己的线程中运行
@@ -161,7 +161,7 @@ namespace cytetor
             }
         }
 
-        private void NewFatching(object sender, ParserUrl.FetchingDate fd)
+        private void NewFetching(object sender, ParserUrl.FetchingData fd)
         {
             _accessDBUtil.WriteRecord(fd);
         }
@@ -186,7 +186,7 @@ namespace cytetor
         private void ShowNewRecords()
         {
             int id = 0;
-            ParserUrl.FetchingDate fd;
+            ParserUrl.FetchingData fd;
             while ((fd = _accessDBUtil.ReadRecord(ref id)) != null)
             {
                 ListViewItem item = new ListViewItem(fd.Keyword);

@@ -83,14 +83,14 @@ namespace WebCrawler.Common
                 query = query.Remove(0, 1);
                 // The query is split first and each key and value decoded after, so an encoded "&"
                 // or "=" inside a value stays part of it.
-                string[] querArry = query.Split('&');
-                if (querArry.Length > 0)
+                string[] queryArray = query.Split('&');
+                if (queryArray.Length > 0)
                 {
                     uriStr.Append('?');
 
-                    for (int i = 0; i < querArry.Length; i++)
+                    for (int i = 0; i < queryArray.Length; i++)
                     {
-                        string item = querArry[i];
+                        string item = queryArray[i];
                         int index = item.IndexOf('=');
                         if (index > -1)
                         {
@@ -109,7 +109,7 @@ namespace WebCrawler.Common
                             uriStr.Append(HttpUtility.UrlEncode(HttpUtility.UrlDecode(item), encoding));
                         }
 
-                        if (i < querArry.Length - 1)
+                        if (i < queryArray.Length - 1)
                         {
                             uriStr.Append('&');
                         }
