@@ -95,15 +95,12 @@ namespace WebCrawler
 
                 //只处理text/html类型的网页
                 if (contentType.ToLower().Contains("text/html") == false) return;
-                contentType = "text/html";
                 
                 //尝试从http头中得到网页编码
                 Encoding encoding = GetEncoding(response);
 
 
                 // 从指定网站的响应流中获取整个响应信息，并用提取出的编码转换为string
-                string headName = encoding.HeaderName;
-                
                 Stream stream = response.GetResponseStream();
                 byte[] datas = ReadInstreamIntoMemory(stream);
                 // The body is fully buffered before decoding, so the response can be closed here;
@@ -122,7 +119,7 @@ namespace WebCrawler
                     if (ee.InnerException is System.Net.Sockets.SocketException)
                     {
                         System.Net.Sockets.SocketException se = (System.Net.Sockets.SocketException)ee.InnerException;
-                        if (se.NativeErrorCode == 10054)
+                        if (se.SocketErrorCode == System.Net.Sockets.SocketError.ConnectionReset)
                         {
                         }
                     }
